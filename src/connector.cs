@@ -52,7 +52,8 @@ public partial class connector : Control
 
 	public override void _Process(double delta)
 	{
-		
+		// Hand the client's queued events to their listeners
+		Constants.Instance.SFSConnection.ProcessEvents();
 	}
 	/// <summary>
 	/// Handles the window close request so the server connection is closed before the application
