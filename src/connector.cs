@@ -105,9 +105,8 @@ public partial class connector : Control
 		// Set ConnectionMode.SocketClient/SocketClient by default
 		string connMode = ConnectionMode.SocketClient;
 
-		// The tunnel setting takes priority over the platform check, so it is chosen even when
-		// running as HTML5.
-		if (useHttpTunnel)
+		// HTTP tunneling is not available in HTML5 builds, which use WebSocket
+		if (useHttpTunnel && OS.GetName() != "HTML5")
 		{
 			// Using http tunnel (BlueBox)
 			connMode = ConnectionMode.HttpTunnel;
@@ -118,13 +117,14 @@ public partial class connector : Control
 			connMode = ConnectionMode.WebsocketClient;
 		}
 
-		// Start connection
+		// Start connection, without a failed attempt's handlers
+		sfs.RemoveEventListener(SFSEvent.CONNECTION, OnConnection);
+		sfs.RemoveEventListener(SFSEvent.CONNECTION_LOST, OnConnectionLost);
 		sfs.AddEventListener(SFSEvent.CONNECTION, OnConnection);
 		// These handlers are removed again in OnConnectionLost so that a reloaded login scene can
 		// register them afresh.
 		sfs.AddEventListener(SFSEvent.CONNECTION_LOST, OnConnectionLost);
-		// The port has to match connMode: the HTTPS port is used when HTTPS is forced or in HTML5
-		// builds, and the TCP port otherwise.
+		// The port has to match connMode, as getPort chooses it.
 		sfs.Connect(host, getPort(), connMode);
 	}
 
@@ -140,8 +140,8 @@ public partial class connector : Control
 	}
 
 	/// <summary>
-	/// Returns httpsPort when Constants forces HTTPS or the build is HTML5, and returns tcpPort in
-	/// all other cases.
+	/// Returns httpsPort when Constants forces HTTPS, httpPort in HTML5 builds and for the HTTP
+	/// tunnel, and returns tcpPort in all other cases.
 	/// </summary>
 	private int getPort()
 	{
@@ -151,10 +151,10 @@ public partial class connector : Control
 			return httpsPort;
 		}
 
-		if (OS.GetName() == "HTML5")
+		if (OS.GetName() == "HTML5" || useHttpTunnel)
 		{
-			// Connect to HTTPS in HTML5 builds
-			return httpsPort;
+			// Connect to HTTP in HTML5 builds and through the tunnel
+			return httpPort;
 		}
 
 		// Use socket server in all other cases
@@ -184,10 +184,12 @@ public partial class connector : Control
 	{
 		// Remove event listeners
 		SmartFox sfs = Constants.Instance.SFSConnection;
-		// Both handlers are detached before the scene change, because otherwise this node's
+		// All handlers are detached before the scene change, because otherwise this node's
 		// callbacks would stay attached to the shared client.
 		sfs.RemoveEventListener(SFSEvent.CONNECTION, OnConnection);
 		sfs.RemoveEventListener(SFSEvent.CONNECTION_LOST, OnConnectionLost);
+		sfs.RemoveEventListener(SFSEvent.LOGIN, OnLogin);
+		sfs.RemoveEventListener(SFSEvent.LOGIN_ERROR, OnLoginError);
 
 		// Restore login scene
 		GetTree().ChangeSceneToFile("res://scenes/login/login.tscn");
@@ -204,6 +206,8 @@ public partial class connector : Control
 	{
 		SmartFox sfs = Constants.Instance.SFSConnection;
 
+		sfs.RemoveEventListener(SFSEvent.LOGIN, OnLogin);
+		sfs.RemoveEventListener(SFSEvent.LOGIN_ERROR, OnLoginError);
 		sfs.AddEventListener(SFSEvent.LOGIN, OnLogin);
 		sfs.AddEventListener(SFSEvent.LOGIN_ERROR, OnLoginError);
 		sfs.Send(new LoginRequest(username, password, zone));

@@ -1,5 +1,4 @@
-// The start. With --server it runs the server stand-in; else it plays the Godot engine's part for
-// the login scene: frames, button presses from standard input, scene changes and the close request.
+// The start: with --server the server stand-in, else the Godot engine's part for the login scene.
 using Godot;
 
 public static class Program

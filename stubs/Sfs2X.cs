@@ -21,8 +21,7 @@ namespace Sfs2X
 		{
 			if (!listeners.TryGetValue(type, out var list))
 				listeners[type] = list = new();
-			if (!list.Contains(listener))
-				list.Add(listener);
+			list.Add(listener);
 		}
 
 		public void RemoveEventListener(string type, EventListenerDelegate listener) => listeners.GetValueOrDefault(type)?.Remove(listener);
@@ -146,7 +145,7 @@ namespace Sfs2X.Requests
 
 namespace Sfs2X.Logging
 {
-	public enum LogLevel { DEBUG, INFO, WARN, ERROR }
+	public enum LogLevel { }
 }
 
 namespace Sfs2X.Protocol.Serialization { }

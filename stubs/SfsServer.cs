@@ -44,7 +44,6 @@ public class SfsServer
 			var writer = new StreamWriter(client.GetStream()) { AutoFlush = true };
 			for (string line; (line = reader.ReadLine()) != null;)
 			{
-				Console.WriteLine("server got: " + line.Replace('\t', ' '));
 				string[] request = line.Split('\t');
 				string reply;
 				lock (users)

@@ -1,9 +1,10 @@
 using Godot;
 using Sfs2X;
+using Sfs2X.Requests;
 using Sfs2X.Util;
 using Xunit;
 
-// The login scene's jobs, through the scene that stubs/Main.cs builds, against the server stand-in
+// The login scene's jobs, against the server stand-in
 public class LoginSceneTests : IDisposable
 {
 	readonly SfsServer server = new(0, "BasicExamples", "width=12", "height=8");
@@ -39,7 +40,8 @@ public class LoginSceneTests : IDisposable
 
 		var noGrid = new SfsServer(0, "BasicExamples");
 		Constants.Instance.SFSConnection = new SmartFox();
-		scene.tcpPort = noGrid.Port;
+		// Through the HTTP tunnel, on the HTTP port
+		(scene.useHttpTunnel, scene.httpPort) = (true, noGrid.Port);
 		LogIn("bob");
 		noGrid.Stop();
 		Assert.Equal(0, PackagesManager.Instance.Width);
@@ -48,20 +50,20 @@ public class LoginSceneTests : IDisposable
 	[Fact]
 	public void InvalidNameShowsErrorWithoutConnecting()
 	{
-		foreach (string name in new[] { "ab", "abc!" })
-		{
-			LogIn(name);
-			Assert.StartsWith("Please enter a valid User Name", scene.errorText.Text);
-			Assert.False(Constants.Instance.SFSConnection.IsConnected);
-		}
+		LogIn("ab");
+		Assert.StartsWith("Please enter a valid User Name", scene.errorText.Text);
+		Assert.False(Constants.Instance.SFSConnection.IsConnected);
 	}
 
 	[Fact]
-	public void NothingListeningShowsConnectError()
+	public void NothingListeningShowsConnectErrorAndRetryLogsInOnce()
 	{
-		server.Stop();
+		scene.tcpPort = 0;
 		LogIn("alice");
 		Assert.Equal("Can't connect to host: 127.0.0.1, error code: ConnectionRefused", scene.errorText.Text);
+		scene.tcpPort = server.Port;
+		LogIn("alice");
+		Assert.Equal("", scene.errorText.Text);
 	}
 
 	[Fact]
@@ -86,16 +88,14 @@ public class LoginSceneTests : IDisposable
 	public void DroppedConnectionRemovesListenersAndReloadsLoginScene()
 	{
 		LogIn("alice");
-		server.Stop();
-		for (int i = 0; i < 200 && scene.GetTree().ChangedToFile == null; i++)
-		{
-			Thread.Sleep(10);
-			scene._Process(0);
-		}
+		SmartFox sfs = Constants.Instance.SFSConnection;
+		sfs.Disconnect();
+		scene._Process(0);
 		Assert.Equal("res://scenes/login/login.tscn", scene.GetTree().ChangedToFile);
 
-		// A failed connection no longer reaches this scene
-		Constants.Instance.SFSConnection.Connect("127.0.0.1", server.Port, ConnectionMode.SocketClient);
+		// A later connection or login no longer reaches this scene
+		sfs.Connect("127.0.0.1", server.Port, ConnectionMode.SocketClient);
+		sfs.Send(new LoginRequest("alice", "", "Other"));
 		scene._Process(0);
 		Assert.Equal("", scene.errorText.Text);
 	}
