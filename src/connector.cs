@@ -84,7 +84,7 @@ public partial class connector : Control
 		errorText.Text = "";
 
 		// Check login name
-		string nameText = nameInput.Text.ToString();
+		string nameText = nameInput.Text;
 
 		if (!Utils.ValidateUsername(nameText))
 		{
@@ -96,13 +96,13 @@ public partial class connector : Control
 		SmartFox sfs = Constants.Instance.SFSConnection;
 
 		// If a connection already exists, skip connecting and send the login straight away.
-		if (sfs.IsConnected!)
+		if (sfs.IsConnected)
 		{
 			Connect(zone, nameInput.Text);
 			return;
 		}
 
-		// Set ConnectionMode.SocketClient/SocketClient by default
+		// Set ConnectionMode.SocketClient by default
 		string connMode = ConnectionMode.SocketClient;
 
 		// HTTP tunneling is not available in HTML5 builds, which use WebSocket
@@ -173,9 +173,7 @@ public partial class connector : Control
 		}
 		else
 		{
-			// The "errorMessage" parameter is cast to string, so the event must carry a string
-			// value under that key.
-			errorText.Text = "Can't connect to host: " + host + ", error code: " + (string)evt.Params["errorMessage"];
+			errorText.Text = "Can't connect to host: " + host + ", error code: " + evt.Params["errorMessage"];
 			errorText.Visible = true;
 		}
 	}
