@@ -98,7 +98,7 @@ public partial class connector : Control
 		// If a connection already exists, skip connecting and send the login straight away.
 		if (sfs.IsConnected)
 		{
-			Connect(zone, nameInput.Text);
+			Login(zone, nameInput.Text);
 			return;
 		}
 
@@ -169,7 +169,7 @@ public partial class connector : Control
 		if ((bool)evt.Params["success"])
 		{
 			// Continue with login
-			Connect(zone, nameInput.Text);
+			Login(zone, nameInput.Text);
 		}
 		else
 		{
@@ -200,7 +200,7 @@ public partial class connector : Control
 	/// Registers the login result handlers before sending, so the response cannot arrive before
 	/// anything is listening for it. The password defaults to empty.
 	/// </summary>
-	private void Connect(string zone, string username, string password = "")
+	private void Login(string zone, string username, string password = "")
 	{
 		SmartFox sfs = Constants.Instance.SFSConnection;
 
